@@ -1,11 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Dravevio.Robotics.Controllers.Services.Dispense;
 using DRAVEVIO.Robotics.Processes.Dispense.GlobalVariables;
 using DRAVEVIO.Robotics.Tps.Resources;
-using DRAVEVIO.Robotics.Tps.Runtime;
-using DRAVEVIO.Robotics.Tps.Runtime.Support;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using Application = System.Windows.Forms.Application;
 using Button = DRAVEVIO.Robotics.Tps.Windows.Forms.Button;
