@@ -77,11 +77,12 @@ namespace FlowCorrection.Tests
     [Fact]
     public void OpeningShowsTheSelectedEquipmentsCorrections()
     {
-      Open(ds => ds.GlobalState.IsDry = true);
+      Open();
 
       Assert.Equal("Flow correction", _view.Text);
       Assert.Equal("Close", _view.Menu.MenuItems[0].Text);
-      Assert.True(Field<PictureBox>(_view, "_picDPdrymode").Visible);
+      // The controller file is not in dry mode.
+      Assert.False(Field<PictureBox>(_view, "_picDPdrymode").Visible);
       Assert.Equal("Tap a global value to change it", Label("_lblInstructions").Text);
       Assert.Equal("Bead gun", Label("_lblEquipmentCaption").Text);
       Assert.Equal("Base", Label("_lblFlow1Caption").Text);
