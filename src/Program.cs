@@ -82,7 +82,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       };
       watcher.Changed += changed;
       watcher.Created += changed;
-      watcher.Renamed += delegate(object sender, RenamedEventArgs e) { changed(sender, e); };
+      watcher.Renamed += changed.Invoke;
       watcher.EnableRaisingEvents = true;
       return watcher;
     }
