@@ -70,13 +70,11 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         #region Constructor
         public DispenseViewFlowCorrection(DispenseSystem dispenseSys, TpsResourceManager tpsRM) : base (dispenseSys, tpsRM)
 		{
-            // Only the first instance registers itself; later instances return here with no panel,
-            // caption or delegate set up.
-            if (_this != null) return;
             try
             {
 
-                _this = this;
+                // Only the first instance registers itself; later instances are set up all the same.
+                if (_this == null) _this = this;
                 UpdateControllerState += new ControllerStateChangedDelegate(UpdateControllerStateMethod);
                 _dispenseSystem = dispenseSys;
                 _tpsRm = tpsRM;
@@ -90,8 +88,9 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
             catch (Exception)
             {
                 // A failure during setup unregisters the instance so SelectedEquipment reports
-                // null and a later construction can retry.
-                _this = null;
+                // null and a later construction can retry, and is passed on to the caller.
+                if (_this == this) _this = null;
+                throw;
 			}
 
         }
@@ -164,8 +163,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                 finally
                 {
                     // Done in finally so the static reference is cleared even if disposing a child
-                    // throws.
-                    _this = null;
+                    // throws; another instance's registration stays.
+                    if (_this == this) _this = null;
                     base.Dispose(disposing);
                 }
             }

@@ -703,8 +703,8 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       }
 
       // Global values can be edited only with flow correction on, the controller in manual mode
-      // and no program executing. Otherwise the labels are disabled, their frame is removed and
-      // the instructions text changes.
+      // and no program executing. Otherwise the chosen value is cleared, which disables the adjust
+      // buttons, the labels are disabled, their frame is removed and the instructions text changes.
       if (_dispenseSystem.FlowCorrectionState && _dispenseSystem.GlobalState.OperatingMode == CtrlOperatingMode.Manual && !_dispenseSystem.GlobalState.IsExecuting)
       {
         _lblInstructions.Text = _instructions;
@@ -716,6 +716,10 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       else
       {
         _lblInstructions.Text = _flowCorrectionOff;
+        if (_activeValue != null)
+        {
+          FlowValue_Click(_activeValue, EventArgs.Empty);
+        }
         _lblFlow1GlobalValue.Enabled = false;
         this._lblFlow1GlobalValue.BorderStyle = BorderStyle.None;
         _lblFlow2GlobalValue.Enabled = false;

@@ -171,6 +171,7 @@ namespace FlowCorrection.Tests
     public void ControllerFileChangesReachTheOpenView()
     {
       Open();
+      Tap("_lblFlow1GlobalValue");
       using (FileSystemWatcher watcher = Program.WatchController(_controllerFile, _dispenseSystem, _view))
       {
         File.WriteAllText(_controllerFile, File.ReadAllText(_controllerFile).Replace(">Manual<", ">Auto<"));
@@ -184,6 +185,8 @@ namespace FlowCorrection.Tests
 
       Assert.Equal("Flow correction is deactivated", Label("_lblInstructions").Text);
       Assert.False(Label("_lblFlow1GlobalValue").Enabled);
+      // The value chosen before the lock is cleared, so it can no longer be stepped.
+      Assert.False(Field<Button>(_panel, "_btnAddFive").Enabled);
       Assert.Equal(CtrlOperatingMode.Auto, _dispenseSystem.GlobalState.OperatingMode);
     }
 
@@ -191,6 +194,11 @@ namespace FlowCorrection.Tests
     public void CloseDisposesTheViewAndANewOneCanOpen()
     {
       Open();
+      // A second view opened meanwhile is whole, and disposing it keeps the first one's equipment.
+      DispenseViewFlowCorrection second = Program.CreateView(_dispenseSystem);
+      Assert.Equal("Flow correction", second.Text);
+      second.Dispose();
+      Assert.NotNull(DispenseViewFlowCorrection.SelectedEquipment);
 
       _view.Menu.MenuItems[0].PerformClick();
 
