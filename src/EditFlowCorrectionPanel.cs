@@ -208,7 +208,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
 
       this.Controls.Add(this._pnlCorrections);
       _pnlCorrections.SuspendLayout();
-      _pnlCorrections.Size = new Size(640, 320);
+      _pnlCorrections.Size = new Size(_panelSize.Width, 320);
       _pnlCorrections.BackColor = Color.White;
 
       this._pnlCorrections.Controls.Add(this._lblInstructions);
@@ -486,7 +486,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       this._btnAddFive.BackColor = System.Drawing.SystemColors.Control;
       this._btnAddFive.BorderStyle = System.Windows.Forms.BorderStyle.None;
       this._btnAddFive.Image = _tpsRm.GetImage("manual_inc_five_up.png");
-      this._btnAddFive.Size = new System.Drawing.Size(60, 60);
+      this._btnAddFive.Size = _buttonSize;
       this._btnAddFive.Text = "";
       this._btnAddFive.Location = new System.Drawing.Point(10, 0);
       // The Tag is the signed amount that Correction_Click adds to the active global value.
@@ -499,7 +499,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       this._btnAddOne.BackColor = System.Drawing.SystemColors.Control;
       this._btnAddOne.BorderStyle = System.Windows.Forms.BorderStyle.None;
       this._btnAddOne.Image = _tpsRm.GetImage("manual_inc_one_up.png");
-      this._btnAddOne.Size = new System.Drawing.Size(60, 60);
+      this._btnAddOne.Size = _buttonSize;
       this._btnAddOne.Text = "";
       this._btnAddOne.Location = new System.Drawing.Point(10, 60);
       this._btnAddOne.Tag = 1;
@@ -511,7 +511,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       this._btnSubtractOne.BackColor = System.Drawing.SystemColors.Control;
       this._btnSubtractOne.BorderStyle = System.Windows.Forms.BorderStyle.None;
       this._btnSubtractOne.Image = _tpsRm.GetImage("manual_dec_one_up.png");
-      this._btnSubtractOne.Size = new System.Drawing.Size(60, 60);
+      this._btnSubtractOne.Size = _buttonSize;
       this._btnSubtractOne.Text = "";
       this._btnSubtractOne.Location = new System.Drawing.Point(10, 120);
       this._btnSubtractOne.Tag = -1;
@@ -523,7 +523,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       this._btnSubtractFive.BackColor = System.Drawing.SystemColors.Control;
       this._btnSubtractFive.BorderStyle = System.Windows.Forms.BorderStyle.None;
       this._btnSubtractFive.Image = _tpsRm.GetImage("manual_dec_five_up.png");
-      this._btnSubtractFive.Size = new System.Drawing.Size(60, 60);
+      this._btnSubtractFive.Size = _buttonSize;
       this._btnSubtractFive.Text = "";
       this._btnSubtractFive.Location = new System.Drawing.Point(10, 180);
       this._btnSubtractFive.Tag = -5;
@@ -535,7 +535,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       this._btnSetHundred.BackColor = System.Drawing.SystemColors.Control;
       this._btnSetHundred.BorderStyle = System.Windows.Forms.BorderStyle.None;
       this._btnSetHundred.Image = _tpsRm.GetImage("manual_one_hundred_up.png");
-      this._btnSetHundred.Size = new System.Drawing.Size(60, 60);
+      this._btnSetHundred.Size = _buttonSize;
       this._btnSetHundred.Text = "";
       // The reset button sits in a second column, midway between the increment and decrement
       // buttons.
