@@ -52,7 +52,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
                 catch
                 {
                     // Throws if Equipments is empty, since the guard above only checks for null.
-                    return _this._dispenseSystem.Equipments[0] as Equipment;
+                    return _this._dispenseSystem.Equipments[0];
                 }
    
                 //get the equipment from the selected equipment number

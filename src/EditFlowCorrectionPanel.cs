@@ -744,7 +744,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
         if (DispenseViewFlowCorrection.SelectedEquipment != null)
         {
           // Equipment numbers are 1-based while the Equipments list is 0-based.
-          Equipment equipment = (Equipment)_dispenseSystem.Equipments[DispenseViewFlowCorrection.SelectedEquipment.EqNo - 1];
+          Equipment equipment = _dispenseSystem.Equipments[DispenseViewFlowCorrection.SelectedEquipment.EqNo - 1];
           // If several configs share the equipment number, the last match wins. If none matches,
           // both flows stay hidden.
           foreach (GuiConfig_Equipment guiConfig in _dispenseSystem.GuiConfigs)
@@ -829,7 +829,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       if (DispenseViewFlowCorrection.SelectedEquipment == null)
         return;
 
-      Equipment equipment = (Equipment)_dispenseSystem.Equipments[DispenseViewFlowCorrection.SelectedEquipment.EqNo - 1];
+      Equipment equipment = _dispenseSystem.Equipments[DispenseViewFlowCorrection.SelectedEquipment.EqNo - 1];
       // If no config matches, the previous display names are kept.
       foreach (GuiConfig_Equipment guiConfig in _dispenseSystem.GuiConfigs)
       {
@@ -898,7 +898,7 @@ namespace DRAVEVIO.Robotics.Processes.Dispense
       // Global and equipment values are percentages, so their product is scaled by 0.01 and the
       // cast truncates toward zero rather than rounding. For example, 120 % global and 95 %
       // equipment give 114 %, while 103 % and 97 % give 99.91, shown as 99 %.
-      return (int)((double)GetGlobalFlowCorrection(flowId) * (double)GetEquipmentFlowCorrection(flowId) * 0.01);
+      return (int)((double)GetGlobalFlowCorrection(flowId) * GetEquipmentFlowCorrection(flowId) * 0.01);
     }
 
     private void UpdateGUIForEquipment()
