@@ -12,7 +12,7 @@ using Button = DRAVEVIO.Robotics.Tps.Windows.Forms.Button;
 namespace FlowCorrection.Tests
 {
   /// <summary>
-  /// The view's jobs, on a copy of stubs/controller.xml, with the view made as the start makes it.
+  /// What the view does, on a copy of stubs/controller.xml, with the view made as the start makes it.
   /// The view registers itself in a static field, so each test disposes the view it made.
   /// </summary>
   public class FlowCorrectionViewTests : IDisposable
@@ -72,7 +72,7 @@ namespace FlowCorrection.Tests
 
     #endregion
 
-    #region jobs
+    #region behaviour
 
     [Fact]
     public void OpeningShowsTheSelectedEquipmentsCorrections()
